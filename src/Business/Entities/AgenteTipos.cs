@@ -1,0 +1,14 @@
+namespace ObroLor.Backoffice.Business.Entities
+{
+    /// <summary>
+    /// Tipo de agente, da tabela RECPOS_AGENTETIPO.
+    /// </summary>
+    public class AgenteTipos
+    {
+        public decimal AgenteTipo_Id { get; set; }
+
+        public string Nome { get; set; }
+
+        public int Situacao { get; set; }
+    }
+}
