@@ -22,9 +22,12 @@ namespace ObroLor.Backoffice.Data.Repository
             IDbConnection conn = ObterConexao();
             try
             {
-                // The MAX + 1 id is read on another connection, so concurrent inserts can collide
-                // on the same id. The id is also written back onto the argument before the insert
-                // runs.
+                IDbTransaction transacao = conn.BeginTransaction();
+
+                // The MAX + 1 id is read on another connection, while the table lock held until the
+                // commit keeps a concurrent insert from reading the same MAX. The id is also written
+                // back onto the argument before the insert runs.
+                DapperInterceptor.Execute(conn, "LOCK TABLE RECPOS_AGENTETIPO IN EXCLUSIVE MODE", null, transacao);
                 agenteTipo.AgenteTipo_Id = ObterProximoId();
 
                 // Oracle binds by name here, so :agenteTipo_Id, :nome and :situacao resolve to the
@@ -39,7 +42,8 @@ namespace ObroLor.Backoffice.Data.Repository
                         agenteTipo.AgenteTipo_Id,
                         agenteTipo.Nome,
                         agenteTipo.Situacao
-                    });
+                    }, transacao);
+                transacao.Commit();
             }
             catch (System.Exception ex)
             {

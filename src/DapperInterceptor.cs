@@ -12,9 +12,9 @@ namespace ObroLor.Backoffice.Data.Repository
         /// <summary>
         /// Executa um comando e retorna o número de linhas afetadas.
         /// </summary>
-        public static int Execute(IDbConnection conn, string sql, object param = null)
+        public static int Execute(IDbConnection conn, string sql, object param = null, IDbTransaction transacao = null)
         {
-            return conn.Execute(sql, param);
+            return conn.Execute(sql, param, transacao);
         }
 
         /// <summary>

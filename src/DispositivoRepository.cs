@@ -25,9 +25,12 @@ namespace ObroLor.Backoffice.Data.Repository
             IDbConnection conn = ObterConexao();
             try
             {
-                // ObterProximoId opens its own second connection, so the id read and this insert
-                // do not share a transaction. Two concurrent inserts can read the same MAX and get
-                // the same id.
+                IDbTransaction transacao = conn.BeginTransaction();
+
+                // The table lock is held until the commit, so a concurrent insert waits here and
+                // reads the MAX only after this row is committed. The lock still lets
+                // ObterProximoId read on its own connection.
+                DapperInterceptor.Execute(conn, "LOCK TABLE ATM IN EXCLUSIVE MODE", null, transacao);
                 dispositivo.Dispositivo_Id = ObterProximoId();
 
                 // Every :Name placeholder must match a property name in the anonymous object
@@ -74,7 +77,8 @@ namespace ObroLor.Backoffice.Data.Repository
                         dispositivo.UsuarioAutonomo_Id,
                         dispositivo.RecPix,
                         dispositivo.Tempo_Sessao
-                    });
+                    }, transacao);
+                transacao.Commit();
             }
             catch (System.Exception ex)
             {
@@ -430,8 +434,8 @@ namespace ObroLor.Backoffice.Data.Repository
         /// </summary>
         private decimal ObterProximoId()
         {
-            // This is a separate connection from the caller's insert, so the id is not reserved.
-            // See the note in Incluir.
+            // This is a separate connection from the caller's insert; Incluir holds the table lock
+            // that keeps the id from being read twice.
             IDbConnection conn = ObterConexao();
             try
             {

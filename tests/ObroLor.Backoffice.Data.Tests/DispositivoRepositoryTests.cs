@@ -1,6 +1,7 @@
 using ObroLor.Backoffice.Business.Entities;
 using ObroLor.Backoffice.Data.Repository;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ObroLor.Backoffice.Data.Tests
@@ -54,6 +55,16 @@ namespace ObroLor.Backoffice.Data.Tests
 
             Assert.Equal(1m, dispositivo.Dispositivo_Id);
             AssertIguais(dispositivo, _repositorio.Obter(1));
+        }
+
+        [Fact]
+        public void Incluir_AoMesmoTempoGeraIdsDistintos()
+        {
+            var dispositivos = Enumerable.Range(1, 8).Select(i => NovoDispositivo("Caixa " + i, "SN-" + i)).ToList();
+
+            Parallel.ForEach(dispositivos, new ParallelOptions { MaxDegreeOfParallelism = 8 }, d => new DispositivoRepository().Incluir(d));
+
+            Assert.Equal(8, _repositorio.Obter().Select(d => d.Dispositivo_Id).Distinct().Count());
         }
 
         [Fact]
