@@ -8,7 +8,7 @@ using System.Linq;
 namespace ObroLor.Backoffice.Data.Repository
 {
     /// <summary>
-    /// Interface para comunicação com a tabela de Tipo de agentes
+    /// Interface para comunicação com a tabela de Tipo de Agentes
     /// </summary>
     public class AgenteTipoRepository : RepositorioBase, IAgenteTipoRepository
     {
@@ -27,13 +27,13 @@ namespace ObroLor.Backoffice.Data.Repository
                 // The MAX + 1 id is read on another connection, while the table lock held until the
                 // commit keeps a concurrent insert from reading the same MAX. The id is also written
                 // back onto the argument before the insert runs.
-                DapperInterceptor.Execute(conn, "LOCK TABLE RECPOS_AGENTETIPO IN EXCLUSIVE MODE", null, transacao);
+                SqlMapper.Execute(conn, "LOCK TABLE RECPOS_AGENTETIPO IN EXCLUSIVE MODE", null, transacao);
                 agenteTipo.AgenteTipo_Id = ObterProximoId();
 
                 // Oracle binds by name here, so :agenteTipo_Id, :nome and :situacao resolve to the
                 // AgenteTipo_Id, Nome and Situacao properties. Dapper matches them without regard
                 // to case.
-                DapperInterceptor.Execute(conn, "INSERT INTO RECPOS_AGENTETIPO " +
+                SqlMapper.Execute(conn, "INSERT INTO RECPOS_AGENTETIPO " +
                     "(AGENTETIPO_ID, NOME, SITUACAO) " +
                     "VALUES " +
                     "(:agenteTipo_Id, :nome, :situacao)",
@@ -69,7 +69,7 @@ namespace ObroLor.Backoffice.Data.Repository
             {
                 // Both NOME and SITUACAO are always overwritten. If no row matches the id, nothing
                 // changes and no error is raised.
-                DapperInterceptor.Execute(conn, "UPDATE RECPOS_AGENTETIPO SET " +
+                SqlMapper.Execute(conn, "UPDATE RECPOS_AGENTETIPO SET " +
                     "NOME = :nome, SITUACAO = :situacao WHERE AGENTETIPO_ID = :agenteTipo_Id",
                     new
                     {
@@ -101,7 +101,7 @@ namespace ObroLor.Backoffice.Data.Repository
             try
             {
                 // If no row matches, nothing is deleted and no error is raised.
-                DapperInterceptor.Execute(conn, "DELETE FROM RECPOS_AGENTETIPO WHERE AGENTETIPO_ID = :agenteTipo_Id",
+                SqlMapper.Execute(conn, "DELETE FROM RECPOS_AGENTETIPO WHERE AGENTETIPO_ID = :agenteTipo_Id",
                     new { agenteTipo.AgenteTipo_Id });
             }
             catch (System.Exception ex)
@@ -131,7 +131,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // The result is returned after the connection is closed in finally, so it is
                 // usable only if the query has already buffered its rows.
-                return DapperInterceptor.Query<AgenteTipos>(conn, sql);
+                return SqlMapper.Query<AgenteTipos>(conn, sql);
             }
             catch (System.Exception ex)
             {
@@ -159,7 +159,7 @@ namespace ObroLor.Backoffice.Data.Repository
                          "FROM RECPOS_AGENTETIPO " +
                          "WHERE AGENTETIPO_ID = :agenteTipo_Id";
 
-                var Agentes = DapperInterceptor.Query<AgenteTipos>(conn, sql, new { agenteTipo_Id = id });
+                var Agentes = SqlMapper.Query<AgenteTipos>(conn, sql, new { agenteTipo_Id = id });
 
                 // When there is no match the method returns null instead of throwing.
                 if (Agentes.Any())
@@ -193,7 +193,7 @@ namespace ObroLor.Backoffice.Data.Repository
                 // plus one.
                 string sql = "SELECT COALESCE(MAX(AGENTETIPO_ID),0) + 1 as Proximo_Id FROM RECPOS_AGENTETIPO ";
 
-                return DapperInterceptor.Query<Sequencia>(conn, sql).First().Proximo_Id;
+                return SqlMapper.Query<Sequencia>(conn, sql).First().Proximo_Id;
             }
             catch (System.Exception ex)
             {

@@ -30,13 +30,13 @@ namespace ObroLor.Backoffice.Data.Repository
                 // The table lock is held until the commit, so a concurrent insert waits here and
                 // reads the MAX only after this row is committed. The lock still lets
                 // ObterProximoId read on its own connection.
-                DapperInterceptor.Execute(conn, "LOCK TABLE ATM IN EXCLUSIVE MODE", null, transacao);
+                SqlMapper.Execute(conn, "LOCK TABLE ATM IN EXCLUSIVE MODE", null, transacao);
                 dispositivo.Dispositivo_Id = ObterProximoId();
 
                 // Every :Name placeholder must match a property name in the anonymous object
                 // below, and every INSERT column must line up with its VALUES placeholder by
                 // position. When adding a column, change all three together.
-                DapperInterceptor.Execute(conn, "INSERT INTO ATM " +
+                SqlMapper.Execute(conn, "INSERT INTO ATM " +
                     "(ATM_ID, NOME, IDPAIS, UF, IDMUNICIPIO, LOGRADOURO, NUMERO, BAIRRO, COMPLEMENTO, CEP, LAT, LNG, SERIAL, " +
                     "IDPARCEIRO, IDUSUARIO, RECDIN, RECDEB, RECCRED, VALMINSANGRIA, SITUACAO, VALMAXSANGRIA, RECDINCEL, RECDEBCEL, RECCREDCEL, " +
                     "TIPODISP, INTEGRADORTEF, POSTELASEMPRELIGADA, POSRECIBOCLIENTE, USUARIOAUT_ID, RECPIX, TEMPO_SESSAO) " +
@@ -107,7 +107,7 @@ namespace ObroLor.Backoffice.Data.Repository
                 // Every column except ATM_ID is overwritten, so a caller must pass a fully loaded
                 // object. Any property left at its default is written over the stored value. If no
                 // row has that ATM_ID, nothing changes and no error is raised.
-                DapperInterceptor.Execute(conn, "UPDATE ATM SET " +
+                SqlMapper.Execute(conn, "UPDATE ATM SET " +
                     "NOME = :Descricao, IDPAIS = :IdPais, UF = :UF, IDMUNICIPIO = :IdMunicipio, LOGRADOURO = :Logradouro, NUMERO = :Numero, " +
                     "BAIRRO = :Bairro, COMPLEMENTO = :Complemento, CEP = :CEP, LAT = :LAT, LNG = :LNG, SERIAL = :Serial, IDPARCEIRO = :IdParceiro_Bil, " +
                     "IDUSUARIO = :IdUsuario_Bil, RECDIN = :RecDin, RECDEB = :RecDeb, RECCRED = :RecCred, VALMINSANGRIA = :ValMinSangria, SITUACAO = :Situacao, " +
@@ -172,7 +172,7 @@ namespace ObroLor.Backoffice.Data.Repository
             {
                 // Only Dispositivo_Id is read from the argument. If no row matches, nothing is
                 // deleted and no error is raised.
-                DapperInterceptor.Execute(conn, "DELETE FROM ATM WHERE ATM_ID = :Dispositivo_Id",
+                SqlMapper.Execute(conn, "DELETE FROM ATM WHERE ATM_ID = :Dispositivo_Id",
                     new { dispositivo.Dispositivo_Id });
             }
             catch (System.Exception ex)
@@ -208,9 +208,9 @@ namespace ObroLor.Backoffice.Data.Repository
                              "ORDER BY A.NOME";
 
                 // The Select is lazy, and the connection is closed in finally as soon as this
-                // method returns. The result only works if DapperInterceptor.Query has already
+                // method returns. The result only works if SqlMapper.Query has already
                 // buffered the rows; with an unbuffered query, enumerating it would fail.
-                return DapperInterceptor.Query<Dispositivos>(conn, sql).Select(t => new Dispositivos()
+                return SqlMapper.Query<Dispositivos>(conn, sql).Select(t => new Dispositivos()
                 {
                     Dispositivo_Id = t.Dispositivo_Id,
                     Descricao = t.Descricao,
@@ -286,7 +286,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // The parameter name dispositivo_Id must match the :dispositivo_Id placeholder in
                 // the SQL.
-                var dispositivos = DapperInterceptor.Query<Dispositivos>(conn, sql, new { dispositivo_Id = id });
+                var dispositivos = SqlMapper.Query<Dispositivos>(conn, sql, new { dispositivo_Id = id });
 
                 // When there is no match the method returns null instead of throwing.
                 if (dispositivos.Any())
@@ -369,7 +369,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // A null serial binds as a parameter, and SERIAL = NULL matches no row, so the
                 // method returns null.
-                var dispositivos = DapperInterceptor.Query<Dispositivos>(conn, sql, new { serial = serial });
+                var dispositivos = SqlMapper.Query<Dispositivos>(conn, sql, new { serial = serial });
 
                 if (dispositivos.Any())
                 {
@@ -443,7 +443,7 @@ namespace ObroLor.Backoffice.Data.Repository
                 // With ids 3 and 7 present, it returns 8, and gaps are never reused.
                 string sql = "SELECT COALESCE(MAX(ATM_ID),0) + 1 as Proximo_Id FROM ATM";
 
-                return DapperInterceptor.Query<Sequencia>(conn, sql).First().Proximo_Id;
+                return SqlMapper.Query<Sequencia>(conn, sql).First().Proximo_Id;
             }
             catch (System.Exception ex)
             {

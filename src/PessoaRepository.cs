@@ -30,7 +30,7 @@ namespace ObroLor.Backoffice.Data.Repository
                              "LEFT JOIN PESSOAJURIDICA J ON P.IDPESSOA = J.IDPESSOA LEFT JOIN PESSOAFISICA F ON P.IDPESSOA = F.IDPESSOA " +
                              "WHERE P.IDPESSOA = :idPessoa ORDER BY P.NOMEPESSOA ";
 
-                var pessoas = DapperInterceptor.Query<Pessoas>(conn, sql, new { idPessoa = id });
+                var pessoas = SqlMapper.Query<Pessoas>(conn, sql, new { idPessoa = id });
 
                 if (pessoas.Any())
                 {
@@ -71,7 +71,7 @@ namespace ObroLor.Backoffice.Data.Repository
 
                 // The rows are returned after the connection is closed, so this relies on buffered
                 // results.
-                return DapperInterceptor.Query<Pessoas>(conn, sql);
+                return SqlMapper.Query<Pessoas>(conn, sql);
             }
             catch (System.Exception ex)
             {
@@ -111,7 +111,7 @@ namespace ObroLor.Backoffice.Data.Repository
                                "FROM PESSOA P INNER JOIN PESSOAJURIDICA J ON P.IDPESSOA = J.IDPESSOA WHERE P.NATUREZA = 2 ORDER BY P.NOMEPESSOA ";
                 }
 
-                return DapperInterceptor.Query<Pessoas>(conn, sql);
+                return SqlMapper.Query<Pessoas>(conn, sql);
             }
             catch (System.Exception ex)
             {
