@@ -8,7 +8,7 @@ using System.Linq;
 namespace ObroLor.Backoffice.Data.Repository
 {
     /// <summary>
-    /// Interface para comunicação com a tabela de Tipo de Agentes
+    /// Interface para comunicação com a tabela de Tipo de agentes
     /// </summary>
     public class AgenteTipoRepository : RepositorioBase, IAgenteTipoRepository
     {
@@ -159,12 +159,12 @@ namespace ObroLor.Backoffice.Data.Repository
                          "FROM RECPOS_AGENTETIPO " +
                          "WHERE AGENTETIPO_ID = :agenteTipo_Id";
 
-                var Agentes = SqlMapper.Query<AgenteTipos>(conn, sql, new { agenteTipo_Id = id });
+                var agentes = SqlMapper.Query<AgenteTipos>(conn, sql, new { agenteTipo_Id = id });
 
                 // When there is no match the method returns null instead of throwing.
-                if (Agentes.Any())
+                if (agentes.Any())
                 {
-                    return Agentes.First();
+                    return agentes.First();
                 }
                 return null;
             }
